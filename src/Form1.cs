@@ -24,9 +24,9 @@ namespace OnCallICM
             try
             {
                 string scriptText = "";
-                // The script is resolved against the process working directory, which is not
-                // always the executable's folder.
-                scriptText = System.IO.File.ReadAllText(Environment.CurrentDirectory + @"\getemail.ps1");
+                // The script is resolved against the executable's folder, whatever the working
+                // directory.
+                scriptText = System.IO.File.ReadAllText(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "getemail.ps1"));
                 using (PowerShell powershell = PowerShell.Create())
                 {
                     // Running the script first defines the OnCall function in this runspace, so

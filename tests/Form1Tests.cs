@@ -24,12 +24,17 @@ namespace OnCallICM.Tests
             }
         }
 
-        [Fact]
-        public void LoadWithoutScriptShowsColumnsAndNoRows()
+        static string EmptyDirectory()
         {
-            string emptyDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        }
+
+        [Fact]
+        public void LoadWithoutOnCallServiceShowsColumnsAndNoRows()
+        {
+            Environment.SetEnvironmentVariable("ICM_URL", null);
             string[] columns;
-            Assert.Empty(LoadGrid(emptyDirectory, out columns));
+            Assert.Empty(LoadGrid(EmptyDirectory(), out columns));
             Assert.Equal(new[] { "TeamName", "ContactType", "Name", "Alias", "Email", "Mobile" }, columns);
         }
 
@@ -61,7 +66,7 @@ namespace OnCallICM.Tests
                         new[] { "Distribution", "Primary", "Ann", "annb", "annb@example.com", "555 0101" },
                         new[] { "Distribution", "Backup", "Raj", "rajk", "rajk@example.com", "555 0102" },
                         new[] { "IncidentManager", "Primary", "Mei", "meil", "meil@example.com", "555 0103" },
-                    }, LoadGrid(AppDomain.CurrentDomain.BaseDirectory, out columns));
+                    }, LoadGrid(EmptyDirectory(), out columns));
                 }
                 finally
                 {
