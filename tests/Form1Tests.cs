@@ -10,10 +10,11 @@ namespace OnCallICM.Tests
 {
     public class Form1Tests
     {
-        // Shows the form, which runs its Load, and returns the grid's cells row by row.
-        static string[][] LoadGrid(string workingDirectory, out string[] columns)
+        // Shows the form from an empty working directory, not the program's folder, which runs its
+        // Load, and returns the grid's cells row by row.
+        static string[][] LoadGrid(out string[] columns)
         {
-            Environment.CurrentDirectory = workingDirectory;
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             using (Form1 form = new Form1())
             {
                 form.Show();
@@ -24,17 +25,12 @@ namespace OnCallICM.Tests
             }
         }
 
-        static string EmptyDirectory()
-        {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        }
-
         [Fact]
         public void LoadWithoutOnCallServiceShowsColumnsAndNoRows()
         {
             Environment.SetEnvironmentVariable("ICM_URL", null);
             string[] columns;
-            Assert.Empty(LoadGrid(EmptyDirectory(), out columns));
+            Assert.Empty(LoadGrid(out columns));
             Assert.Equal(new[] { "TeamName", "ContactType", "Name", "Alias", "Email", "Mobile" }, columns);
         }
 
@@ -66,7 +62,7 @@ namespace OnCallICM.Tests
                         new[] { "Distribution", "Primary", "Ann", "annb", "annb@example.com", "555 0101" },
                         new[] { "Distribution", "Backup", "Raj", "rajk", "rajk@example.com", "555 0102" },
                         new[] { "IncidentManager", "Primary", "Mei", "meil", "meil@example.com", "555 0103" },
-                    }, LoadGrid(EmptyDirectory(), out columns));
+                    }, LoadGrid(out columns));
                 }
                 finally
                 {
