@@ -19,7 +19,7 @@ namespace OnCallICM
         {
             InitializeComponent();
         }
-        public string GetOnCall(string strName)
+        public string GetOnCall(string strTeamNumber)
         {
             try
             {
@@ -36,7 +36,7 @@ namespace OnCallICM
                     // Clearing the pipeline makes the second Invoke run only OnCall instead of the
                     // script again.
                     powershell.Commands.Clear();
-                    powershell.AddCommand("OnCall").AddParameter("TeamNumber", strName);
+                    powershell.AddCommand("OnCall").AddParameter("TeamNumber", strTeamNumber);
                     var results = powershell.Invoke();
                     if (results != null && results.Count > 0 && results[0] != null)
                     {
