@@ -161,14 +161,14 @@ namespace OnCallICM
             // e-mail, mobile, matching the column order set up in Form1_Load; fewer fields throw
             // when indexed below, and extra fields are dropped.
             string[] strarrContact = strDetails.Split(new char[] { '*' });
-            DataRow ddd = dt.NewRow();
-            ddd[0] = Teamname;
-            ddd[1] = ContactType;
-            ddd[2] = strarrContact[0];
-            ddd[3] = strarrContact[1];
-            ddd[4] = strarrContact[2];
-            ddd[5] = strarrContact[3];
-            dt.Rows.Add(ddd);
+            DataRow drContact = dt.NewRow();
+            drContact[0] = Teamname;
+            drContact[1] = ContactType;
+            drContact[2] = strarrContact[0];
+            drContact[3] = strarrContact[1];
+            drContact[4] = strarrContact[2];
+            drContact[5] = strarrContact[3];
+            dt.Rows.Add(drContact);
         }
     }
 }
